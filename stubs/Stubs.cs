@@ -42,9 +42,10 @@ namespace BepInEx.Configuration
 
     public class ConfigFile(string path)
     {
+        private List<string> lines = new(File.Exists(path) ? File.ReadAllLines(path) : new string[0]);
+
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
         {
-            var lines = new List<string>(File.Exists(path) ? File.ReadAllLines(path) : new string[0]);
             string header = "[" + section + "]", current = null;
             foreach (string line in lines)
             {
